@@ -1,0 +1,41 @@
+using System;
+using Turnbased.Game;
+using UnityEngine;
+
+namespace Turnbased.EnvCards
+{
+    public class Bushfires : EnvCard
+    {
+        protected override string GetScriptableName()
+        {
+            return "bushfires";
+        }
+
+        protected override void ActionStart()
+        {
+            player.RemoveAP(2);
+            var list = player.GetPlayers();
+            foreach (var y in list)
+            {
+                if (y != player)
+                {
+                    y.RemoveAP(1);
+                }
+            }
+        }
+
+        public override Action GetAction1()
+        {
+            return () =>
+            {
+                Debug.Log("Button1Action");
+                player.EndTurn();
+            };
+        }
+
+        public override Action GetAction2()
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using Turnbased.Game;
+using UnityEngine;
+
+namespace Turnbased.EnvCards
+{
+    public class FixLeak : EnvCard
+    {
+        protected override string GetScriptableName()
+        {
+            return "fix-leak";
+        }
+
+        protected override void ActionStart()
+        {
+            player.AddGP(1);
+            foreach (Card card in player.game.allCards)
+            {
+                var aCard = card as global::Turnbased.Game.ActionCard;
+                if (aCard == null) continue;
+                if (!aCard.colorLine.color.Equals(player.game.GetPurple)) continue;
+                foreach (var boughtPlayer in aCard.boughtPlayers)
+                {
+                    boughtPlayer.AddGP(1);
+                }
+            }
+        }
+
+        public override Action GetAction1()
+        {
+            return () =>
+            {
+                Debug.Log("Button1Action");
+                player.EndTurn();
+            };
+        }
+
+        public override Action GetAction2()
+        {
+            return null;
+        }
+    }
+}
