@@ -287,6 +287,7 @@ namespace Turnbased
         private void TargetStep(NetworkConnection target, string step, int roll)
         {
             if (Send(nameof(TargetStep), target, step, roll)) return;
+           
             switch (step)
             {
                 case nameof(Roll):
@@ -391,10 +392,14 @@ namespace Turnbased
         private List<GameObject> MatchPlayers() =>
             MatchMaker.instance.matches.FirstOrDefault(m => m.matchID == matchID)?.players ?? new List<GameObject>();
 
-        /// <summary>On the server: calls send with the connection of each player.</summary>
+        /// <summary>
+        /// On the server: calls send with the connection of each player, the host's own last, so
+        /// that the SyncVars its client sets reach the others after the call that set them.
+        /// </summary>
         private static void ForMatch(IEnumerable<GameObject> players, Action<NetworkConnection> send)
         {
-            foreach (GameObject player in players.ToList()) send(player.GetComponent<Player>().connectionToClient);
+            foreach (Player player in players.Select(p => p.GetComponent<Player>()).OrderBy(p => p.isLocalPlayer).ToList())
+                send(player.connectionToClient);
         }
 
         /// <summary>A copy, so that the host's own client never shares the server's match.</summary>
