@@ -11,9 +11,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine.UI;
 using TMPro;
+
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace UnityEngine
 {

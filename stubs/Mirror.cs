@@ -91,7 +91,7 @@ namespace Mirror
 
         internal NetworkConnection toServer;
         private readonly List<NetworkConnection> connections = new List<NetworkConnection>();
-        private static readonly Dictionary<uint, NetworkBehaviour> spawned = new Dictionary<uint, NetworkBehaviour>();
+        internal static readonly Dictionary<uint, NetworkBehaviour> spawned = new Dictionary<uint, NetworkBehaviour>();
         private readonly ConcurrentQueue<Tuple<NetworkConnection, byte[]>> inbox = new ConcurrentQueue<Tuple<NetworkConnection, byte[]>>();
         private uint nextNetId = 1;
 
