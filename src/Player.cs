@@ -236,6 +236,7 @@ namespace Turnbased
             foreach (Player player in GetPlayers())
             {
                 player.myTurn = player == GetPlayers()[0];
+                Destroy(player.pawn);
                 player.pawn = new GameObject("Pawn");
                 player.pawn.AddComponent<Image>().sprite = player.playerIcon;
                 player.MoveTo(0, false);

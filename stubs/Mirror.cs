@@ -52,12 +52,11 @@ namespace Mirror
     public class NetworkBehaviour : MonoBehaviour
     {
         [NonSerialized] public uint netId;
-        [NonSerialized] public bool isLocalPlayer, isServer, isClient;
+        [NonSerialized] public bool isLocalPlayer, isServer;
         [NonSerialized] public NetworkConnection connectionToClient;
 
         public virtual void OnStartLocalPlayer() { }
         public virtual void OnStopServer() { }
-        public virtual void OnStopClient() { }
 
         /// <summary>Sets the field; on the server it also sends the value to every client.</summary>
         protected void SetSyncVar<T>(ref T field, T value, string fieldName)
@@ -175,7 +174,6 @@ namespace Mirror
         {
             NetworkBehaviour player = Instantiate(playerPrefab).GetComponent<NetworkBehaviour>();
             player.netId = netId;
-            player.isClient = true;
             player.isLocalPlayer = local;
             spawned[netId] = player;
             if (local) player.OnStartLocalPlayer();
@@ -184,7 +182,6 @@ namespace Mirror
 
         private void Despawn(NetworkBehaviour player)
         {
-            Application.Call(this, () => { player.OnStopClient(); return true; });
             spawned.Remove(player.netId);
             Destroy(player.gameObject);
         }

@@ -16,8 +16,6 @@ namespace UnityEngine
     {
         public virtual string name { get; set; }
 
-        public override string ToString() => name;
-
         /// <summary>Clones the tree and its components, pointing references inside the tree at
         /// the clones; a List field gets a list of its own. Active clones are awoken at once.</summary>
         public static GameObject Instantiate(GameObject original, Transform parent = null, bool worldPositionStays = true)
@@ -166,10 +164,7 @@ namespace UnityEngine
 
     public class Coroutine { }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => Activator.CreateInstance<T>();
-    }
+    public class ScriptableObject : Object { }
 
     /// <summary>A blank placeholder: a name and nothing else.</summary>
     public class Sprite : Object { }

@@ -182,7 +182,7 @@ namespace Tests
         }
 
         [Fact]
-        public void EndTurn_passes_over_skipped_turns_and_AP_and_GP_stop_at_zero()
+        public void G6_EndTurn_passes_over_skipped_turns_and_AP_and_GP_stop_at_zero()
         {
             var table = new Table();
             Player alice = table.player, bob = table.Other("Bob"), carol = table.Other("Carol");
@@ -215,7 +215,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Both_screens_play_the_same_game_taking_turns()
+        public void G5_G6_both_screens_play_the_same_game_taking_turns()
         {
             using (var pair = new Pair())
             {
