@@ -233,9 +233,10 @@ namespace Turnbased
             SetMatch(match);
             UILobby.instance.gameObject.SetActive(false);
             game.board.SetActive(true);
-            foreach (Player player in GetPlayers())
+            List<Player> players = GetPlayers();
+            foreach (Player player in players)
             {
-                player.myTurn = player == GetPlayers()[0];
+                player.myTurn = player == players[0];
                 Destroy(player.pawn);
                 player.pawn = new GameObject("Pawn");
                 player.pawn.AddComponent<Image>().sprite = player.playerIcon;

@@ -53,7 +53,7 @@ namespace UnityEngine
             {
                 pending.Remove(m);
                 m.started = true;
-                updating.Add(m);
+                if (Method(m, "Update") != null) updating.Add(m);
                 Call(m, "Start");
             }
             foreach (var m in updating.Where(Live).ToList()) Call(m, "Update");
@@ -63,7 +63,7 @@ namespace UnityEngine
                 if (!t.Item2.destroyed) Call(t.Item2, t.Item3);
             }
             foreach (var c in coroutines.ToList())
-                if (c.Item1.destroyed || !Call(c.Item1, c.Item2.MoveNext)) coroutines.Remove(c);
+                if (c.Item1.destroyed || !Call(c.Item2.MoveNext)) coroutines.Remove(c);
         }
 
         private static bool Live(MonoBehaviour m) => !m.destroyed && m.enabled && m.gameObject.activeInHierarchy;
@@ -75,13 +75,16 @@ namespace UnityEngine
             Call(m, "Awake");
         }
 
+        private static MethodInfo Method(MonoBehaviour m, string method) =>
+            m.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+
         private static void Call(MonoBehaviour m, string method)
         {
-            MethodInfo info = m.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            if (info != null) Call(m, () => info.Invoke(m, null) != null);
+            MethodInfo info = Method(m, method);
+            if (info != null) Call(() => info.Invoke(m, null) != null);
         }
 
-        internal static bool Call(object source, Func<bool> callback)
+        internal static bool Call(Func<bool> callback)
         {
             try { return callback(); }
             catch (Exception e)
@@ -106,11 +109,11 @@ namespace UnityEngine
             if (command == "quit") quit = true;
             else if (command == "show") Show();
             else if (command == "click" && Visible<Button>(name) is Button button && button.interactable)
-                Call(button, () => { button.onClick.Invoke(); return true; });
+                Call(() => { button.onClick.Invoke(); return true; });
             else if ((command == "type" || command == "enter") && Visible<Selectable>(name) is Selectable field && field.interactable && (field is InputField || field is TMP_InputField))
             {
                 Input.submit = command == "enter";
-                Call(field, () =>
+                Call(() =>
                 {
                     if (field is InputField input) { input.text = text; input.onEndEdit.Invoke(text); }
                     else { ((TMP_InputField) field).text = text; ((TMP_InputField) field).onEndEdit.Invoke(text); }

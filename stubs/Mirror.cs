@@ -69,7 +69,7 @@ namespace Mirror
         /// TargetRpc on a client or for the host's own client. Else it sends the call and is true.</summary>
         protected bool Send(string method, params object[] args)
         {
-            MethodInfo info = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            MethodInfo info = NetworkManager.Method(this, method);
             NetworkManager manager = NetworkManager.singleton;
             bool command = info.IsDefined(typeof(CommandAttribute));
             if (command == isServer) return false;
@@ -144,7 +144,7 @@ namespace Mirror
                 if (item.Item2 == null && conn == toServer) Debug.Log("Disconnected from the server");
                 else if (item.Item2 == null) RemovePlayer(conn);
                 else if (item.Item2.Length == 0) AddPlayer(conn);
-                else Application.Call(this, () => Handle(conn, new BinaryReader(new MemoryStream(item.Item2))));
+                else Application.Call(() => Handle(conn, new BinaryReader(new MemoryStream(item.Item2))));
             }
         }
 
@@ -165,7 +165,7 @@ namespace Mirror
         private void RemovePlayer(NetworkConnection conn)
         {
             connections.Remove(conn);
-            Application.Call(this, () => { conn.identity.OnStopServer(); return true; });
+            Application.Call(() => { conn.identity.OnStopServer(); return true; });
             SendToClients(Message(2, conn.identity));
             Despawn(conn.identity);
         }
@@ -207,12 +207,16 @@ namespace Mirror
             }
             else
             {
-                MethodInfo method = target.GetType().GetMethod(reader.ReadString(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                MethodInfo method = Method(target, reader.ReadString());
                 object[] args = method.GetParameters().Select(p => p.ParameterType == typeof(NetworkConnection) ? from : Read(reader, p.ParameterType)).ToArray();
                 method.Invoke(target, args);
             }
             return true;
         }
+
+        /// <summary>A Command or TargetRpc of the object, by name.</summary>
+        internal static MethodInfo Method(NetworkBehaviour target, string name) =>
+            target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
         private static IEnumerable<FieldInfo> SyncVars(NetworkBehaviour player) =>
             player.GetType().GetFields().Where(f => f.IsDefined(typeof(SyncVarAttribute)));
@@ -237,7 +241,7 @@ namespace Mirror
             else if (kind == 4)
             {
                 writer.Write((string) detail);
-                ParameterInfo[] parameters = target.GetType().GetMethod((string) detail, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetParameters();
+                ParameterInfo[] parameters = Method(target, (string) detail).GetParameters();
                 for (int i = 0; i < parameters.Length; i++)
                     if (parameters[i].ParameterType != typeof(NetworkConnection)) Write(writer, ((object[]) value)[i], parameters[i].ParameterType);
             }

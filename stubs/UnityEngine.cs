@@ -157,7 +157,7 @@ namespace UnityEngine
         /// <summary>Runs to the first yield now; `yield return null` waits one frame.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            if (Application.Call(this, routine.MoveNext)) Application.coroutines.Add(Tuple.Create(this, routine));
+            if (Application.Call(routine.MoveNext)) Application.coroutines.Add(Tuple.Create(this, routine));
             return new Coroutine();
         }
     }
