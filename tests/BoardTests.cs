@@ -99,13 +99,14 @@ namespace Tests
             Application.Execute("click Buy");
             Assert.Contains("Tile2 [traffic-jams]", table.Show());
             alice.currentCardIndex = 2;
+            ((ActionCard) table.game.allCards[3]).costAP = 2;
             table.Roll(1);
             Application.Execute("click Buy");
             Assert.Contains("Tile2 [traffic-jams-solved]", table.Show());
             alice.currentCardIndex = 0;
             table.Roll(2);
-            Assert.Equal(new[] { 2, 3 }, new[] { alice.GetAP(), alice.GetGP() });
-            Assert.Contains("<b>Alice</b> received 2GP", table.Show());
+            Assert.Equal(new[] { 1, 4 }, new[] { alice.GetAP(), alice.GetGP() });
+            Assert.Contains("<b>Alice</b> received 3GP", table.Show());
         }
 
         [Fact]
@@ -172,6 +173,9 @@ namespace Tests
                 Assert.Same(alice.defaultRollAction, alice.currentRollAction);
             }
             Assert.Equal(30, alice.currentCardIndex);
+            table.game.rollButton.gameObject.SetActive(false);
+            new RenewableEnergy().Show(bob);
+            Assert.False(table.game.rollButton.gameObject.activeSelf);
             new Cyclone().Show(alice);
             Assert.Equal(1, bob.skipsTurns);
             Assert.Equal(12, alice.maxRoll);

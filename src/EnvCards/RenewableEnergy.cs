@@ -16,7 +16,7 @@ namespace Turnbased.EnvCards
             player.AddGP(1);
             player.RemoveAP(2);
             // Roll die button
-            player.game.rollButton.gameObject.SetActive(true);
+            if (player.isLocalPlayer) player.game.rollButton.gameObject.SetActive(true);
         }
 
         public override Action GetAction1()

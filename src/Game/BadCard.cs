@@ -52,12 +52,16 @@ namespace Turnbased.Game
                     if (uniquePlayers.Contains(p)) continue;
                     uniquePlayers.Add(p);
                     int amount = 0;
-                    foreach (Player op in playersList)
+                    // Every purchase entry is paid at the cost of the neighbour it was made on.
+                    // For example, if action1 costs 2, action2 costs 3 and A bought once on each
+                    // side, A receives 5 GP.
+                    foreach (Player op in action1.boughtPlayers)
                     {
-                        // Every purchase entry from either neighbour is paid at action1's cost.
-                        // For example, if action1 costs 2 and A bought once on each side, A
-                        // receives 4 GP.
                         if (op == p) amount += action1.costAP;
+                    }
+                    foreach (Player op in action2.boughtPlayers)
+                    {
+                        if (op == p) amount += action2.costAP;
                     }
                     p.AddGP(amount);
                     player.game.playLogger.Add($"{p.GetBoldName()} received {amount}GP");

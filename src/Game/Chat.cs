@@ -57,8 +57,9 @@ namespace Turnbased.Game
                                 GetBold(GetColor(from.GetPlayerName() + "> ", new Color(0.09f, 0.53f, 0.27f)))
                                 + message;
             
-            // Holds only the latest item. The delayed call parents whatever this field holds when
-            // it runs.
+            // Holds only the latest item, so an earlier item is parented before it is replaced. The
+            // delayed call parents whatever this field holds when it runs.
+            if (messageBox != null) UpdateParentLayoutGroup();
             messageBox = newItem;
             Invoke(nameof(UpdateParentLayoutGroup), 0.05f);
         }
