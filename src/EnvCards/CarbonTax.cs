@@ -17,7 +17,7 @@ namespace Turnbased.EnvCards
             player.AddGP(1);
             foreach (Card card in player.game.allCards)
             {
-                var aCard = card as global::Turnbased.Game.ActionCard;
+                var aCard = card as ActionCard;
                 if (aCard == null) continue;
                 if (!aCard.colorLine.color.Equals(player.game.GetBlue)) continue;
                 foreach (var boughtPlayer in aCard.boughtPlayers)

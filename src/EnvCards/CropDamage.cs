@@ -1,7 +1,6 @@
 using System;
 using Turnbased.Game;
 using UnityEngine;
-using ActionCard = Turnbased.Game.ActionCard;
 
 namespace Turnbased.EnvCards
 {

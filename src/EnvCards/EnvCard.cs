@@ -2,7 +2,6 @@ using System;
 using Turnbased.Game;
 using UnityEngine;
 using UnityEngine.UI;
-using Text = UnityEngine.UI.Text;
 
 namespace Turnbased.EnvCards
 {

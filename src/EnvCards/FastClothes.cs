@@ -16,7 +16,7 @@ namespace Turnbased.EnvCards
             player.RemoveGP(1);
             foreach (Card card in player.game.allCards)
             {
-                var aCard = card as global::Turnbased.Game.ActionCard;
+                var aCard = card as ActionCard;
                 if (aCard == null) continue;
                 if (!aCard.colorLine.color.Equals(player.game.GetGrey)) continue;
                 foreach (var boughtPlayer in aCard.boughtPlayers)
