@@ -7,7 +7,6 @@
  * failure or disconnect. Each row's icon comes from a shuffle seeded by the match ID, and that
  * seeding also replaces the shared Player.random.
  */
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -176,7 +175,7 @@ namespace Turnbased
             // the second shuffled icon. The index must not exceed the icon count. This also
             // replaces the shared Player.random that PickCard draws from, which restarts its
             // sequence.
-            Player.random = new System.Random(Convert.ToInt32(player.matchID.GetHashCode()));
+            Player.random = new System.Random(player.matchID.GetHashCode());
             Shuffle(shuffledIcons, Player.random);
             player.playerIcon = shuffledIcons[player.playerIndex - 1];
 

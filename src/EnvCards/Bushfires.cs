@@ -14,12 +14,11 @@ namespace Turnbased.EnvCards
         protected override void ActionStart()
         {
             player.RemoveAP(2);
-            var list = player.GetPlayers();
-            foreach (var y in list)
+            foreach (var other in player.GetPlayers())
             {
-                if (y != player)
+                if (other != player)
                 {
-                    y.RemoveAP(1);
+                    other.RemoveAP(1);
                 }
             }
         }

@@ -13,8 +13,8 @@ namespace Turnbased.EnvCards
 
         protected override void ActionStart()
         {
-            int val = player.RemoveGP(2);
-            player.GetNextPlayer().AddGP(val);
+            int removed = player.RemoveGP(2);
+            player.GetNextPlayer().AddGP(removed);
         }
 
         public override Action GetAction1()

@@ -25,7 +25,7 @@ namespace Turnbased.Game
             inputField.onEndEdit.AddListener(RelayMessage);
         }
 
-        private void RelayMessage(string x)
+        private void RelayMessage(string text)
         {
             // onEndEdit also fires when focus is lost, so a message is sent only if Submit was
             // pressed in that frame.

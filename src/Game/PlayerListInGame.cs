@@ -18,8 +18,7 @@ namespace Turnbased.Game
         {
             if (!players.ContainsKey(player))
             {
-                var indic = Instantiate(playerIndicatorPrefab, holder.transform, false);
-                var indicator = indic.GetComponent<PlayerInGameIndicator>();
+                var indicator = Instantiate(playerIndicatorPrefab, holder.transform, false).GetComponent<PlayerInGameIndicator>();
                 indicator.image.sprite = player.playerIcon;
                 indicator.text.text = player.GetPlayerName();
                 players.Add(player, indicator);

@@ -73,8 +73,7 @@ namespace Turnbased.Game
             var b = 0;
             for (var i = 0; i < allCards.Count; i++)
             {
-                if (!(allCards[i] is BadCard)) continue;
-                var badCard = (BadCard) allCards[i];
+                if (!(allCards[i] is BadCard badCard)) continue;
                 badCard.Init(badCardsData[b]);
                 b++;
                 badCard.actionNeighbor1 = allCards[i - 1] as ActionCard;
@@ -94,12 +93,11 @@ namespace Turnbased.Game
 
         private void InitActionCards()
         {
-            var aCards = allCards.Where(card => card is ActionCard);
             var y = 0;
-            foreach (var card in aCards)
+            foreach (var card in allCards.OfType<ActionCard>())
             {
                 card.Init(actionCardsData[y]);
-                ((ActionCard) card).SetColor(colors[y / 2]);
+                card.SetColor(colors[y / 2]);
                 y++;
             }
         }

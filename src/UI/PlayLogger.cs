@@ -14,10 +14,9 @@ namespace Turnbased.UI
 
         public void Add(string message)
         {
-            GameObject txt = Instantiate(textPrefab, contentHolder.transform, false);
-            TextMeshProUGUI txtz = txt.GetComponentInChildren<TextMeshProUGUI>();
-            txtz.text = message;
-            txt.transform.SetSiblingIndex(0);
+            GameObject line = Instantiate(textPrefab, contentHolder.transform, false);
+            line.GetComponentInChildren<TextMeshProUGUI>().text = message;
+            line.transform.SetSiblingIndex(0);
         }
     }
 }
