@@ -1,5 +1,5 @@
 /*
- * The board's jobs, G1 to G9, and the rules they rest on: purchases and payouts, reform, the Start
+ * The board's jobs and the rules they rest on: purchases and payouts, reform, the Start
  * tile's switch, the event cards, skipped turns, AP and GP at zero.
  */
 using System;
@@ -20,7 +20,7 @@ namespace Tests
             string.Join("\n", screen.Split('\n').Where(l => l.StartsWith(" ") && !Regex.IsMatch(l, "Roll|ConferenceMenu|Attend")));
 
         [Fact]
-        public void G1_a_roll_moves_the_pawn_and_start_pays_with_bigger_dice_once()
+        public void A_roll_moves_the_pawn_and_start_pays_with_bigger_dice_once()
         {
             var table = new Table();
             Player alice = table.player;
@@ -40,7 +40,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G2_an_action_tile_is_bought_or_passed_and_pays_its_buyers()
+        public void An_action_tile_is_bought_or_passed_and_pays_its_buyers()
         {
             var table = new Table();
             Player alice = table.player;
@@ -87,7 +87,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G3_a_bad_tile_costs_AP_until_both_neighbours_are_full_then_pays_GP()
+        public void A_bad_tile_costs_AP_until_both_neighbours_are_full_then_pays_GP()
         {
             var table = new Table();
             Player alice = table.player;
@@ -110,7 +110,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G4_corners_jail_conference_and_gas_emissions()
+        public void Corners_jail_conference_and_gas_emissions()
         {
             var table = new Table();
             Player alice = table.player;
@@ -131,7 +131,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G5_an_event_card_shows_its_asset_and_its_button_closes_it()
+        public void An_event_card_shows_its_asset_and_its_button_closes_it()
         {
             var table = new Table();
             table.Roll(4);
@@ -186,7 +186,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G6_EndTurn_passes_over_skipped_turns_and_AP_and_GP_stop_at_zero()
+        public void EndTurn_passes_over_skipped_turns_and_AP_and_GP_stop_at_zero()
         {
             var table = new Table();
             Player alice = table.player, bob = table.Other("Bob"), carol = table.Other("Carol");
@@ -207,7 +207,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G7_the_list_shows_stats_after_each_change_and_the_log_puts_the_newest_first()
+        public void The_list_shows_stats_after_each_change_and_the_log_puts_the_newest_first()
         {
             var table = new Table();
             table.Roll(2);
@@ -219,7 +219,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G5_G6_both_screens_play_the_same_game_taking_turns()
+        public void Both_screens_play_the_same_game_taking_turns()
         {
             using (var pair = new Pair())
             {
@@ -245,7 +245,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G8_chat_reaches_the_players_of_the_match_alone()
+        public void Chat_reaches_the_players_of_the_match_alone()
         {
             using (var pair = new Pair())
             using (var other = new Screen("client", pair.port))
@@ -267,7 +267,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G9_a_leaver_goes_back_to_the_lobby_and_the_turn_passes()
+        public void A_leaver_goes_back_to_the_lobby_and_the_turn_passes()
         {
             using (var pair = new Pair())
             {

@@ -1,5 +1,5 @@
 /*
- * The lobby's jobs, L1 to L7, run as players run them, and the MatchMaker's refusals.
+ * The lobby's jobs, run as players run them, and the MatchMaker's refusals.
  */
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -15,7 +15,7 @@ namespace Tests
         private static int Rows(string screen) => Regex.Matches(screen, "^      \\d+ \"", RegexOptions.Multiline).Count;
 
         [Fact]
-        public void L1_start_up_runs_behind_the_cover()
+        public void Start_up_runs_behind_the_cover()
         {
             using (var host = new Screen("host", Screen.NextPort()))
             {
@@ -30,7 +30,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L2_the_name_is_held_by_the_server()
+        public void The_name_is_held_by_the_server()
         {
             using (var pair = new Pair())
             {
@@ -40,7 +40,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_hosting_shows_the_match_panel_until_disconnect()
+        public void Hosting_shows_the_match_panel_until_disconnect()
         {
             var table = new Table(begin: false);
             Application.Execute("click HostPrivate");
@@ -56,7 +56,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L4_joining_by_id_lists_both_players_with_the_same_icons()
+        public void Joining_by_id_lists_both_players_with_the_same_icons()
         {
             using (var pair = new Pair())
             {
@@ -72,7 +72,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L5_search_finds_a_public_match_only()
+        public void Search_finds_a_public_match_only()
         {
             using (var pair = new Pair())
             {
@@ -93,7 +93,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L6_disconnect_or_quit_removes_the_row()
+        public void Disconnect_or_quit_removes_the_row()
         {
             using (var pair = new Pair())
             {
@@ -111,7 +111,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L7_begin_shows_the_board_on_both_screens()
+        public void Begin_shows_the_board_on_both_screens()
         {
             using (var pair = new Pair())
             {
